@@ -39,3 +39,40 @@ public sealed record AdaptiveShellNavigationItem(
     string Label,
     string? IconSource = null,
     string? AutomationId = null);
+
+/// <summary>Signed-in identity shown on the account button and in its menu.</summary>
+public sealed record AdaptiveShellAccount(
+    string? Initials,
+    string? DisplayName,
+    string? ContextLabel,
+    IReadOnlyList<AdaptiveShellAccountAction> Actions);
+
+/// <summary>Account menu entry; the shell only forwards its id.</summary>
+public sealed record AdaptiveShellAccountAction(
+    string Id,
+    string Label,
+    string? AutomationId = null,
+    bool IsDestructive = false);
+
+/// <summary>Header command with an optional badge.</summary>
+public sealed record AdaptiveShellCommand(
+    string Id,
+    string Label,
+    string? IconSource,
+    string? Badge = null,
+    string? AutomationId = null);
+
+/// <summary>Product automation identifiers; each one left out takes the shell's prefixed default.</summary>
+public sealed record AdaptiveShellAutomationIds(
+    string? Page = null,
+    string? Brand = null,
+    string? BrandMark = null,
+    string? BrandTitle = null,
+    string? Menu = null,
+    string? Content = null,
+    string? BottomDock = null,
+    string? WorkspaceRail = null,
+    string? NavigationSidebar = null,
+    string? Drawer = null,
+    string? Account = null,
+    string? Overflow = null);
