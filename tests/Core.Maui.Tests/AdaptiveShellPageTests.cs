@@ -94,6 +94,9 @@ public class AdaptiveShellPageTests
         Tap(ById<View>(Region("bottom-dock"), "example.shell.destination.more"));
         Tap(ById<View>(Region("overflow"), "example.shell.destination.settings"));
         Assert.False(Region("overflow").IsVisible);
+        Tap(ById<View>(Region("bottom-dock"), "example.shell.destination.more"));
+        Tap(((Grid)Region("overflow")).Children[0]);
+        Assert.False(Region("overflow").IsVisible);
         Tap(ById<View>(Region("bottom-dock"), "example.shell.destination.home"));
 
         ((ImageButton)Region("command.alerts")).SendClicked();
@@ -111,6 +114,8 @@ public class AdaptiveShellPageTests
         _window.Width = 1200;
         ((ImageButton)Region("menu")).SendClicked();
         Assert.False(drawer.IsVisible);
+        Tap(ById<View>(Region("navigation-sidebar"), "example.shell.destination.today"));
+        Assert.Equal("destination:today", _events[^1]);
         Tap(ById<View>(Region("navigation-sidebar"), "example.shell.navigation-group.dispatch"));
         Assert.Equal(["today", "messages"], ItemIds(Region("navigation-sidebar")));
         Tap(ById<View>(Region("navigation-sidebar"), "example.shell.navigation-group.dispatch"));

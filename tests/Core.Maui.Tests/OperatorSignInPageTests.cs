@@ -92,6 +92,9 @@ public class OperatorSignInPageTests
         Assert.False(_viewModel.RememberMe);
         Tap(ById<Label>(page, "acme.forgot-password"));
         Assert.True(Shown(ByText<Label>(page, "A reset link was sent to alex@acme.test.")));
+        Tap(ById<Label>(page, "acme.change-identifier"));
+        Assert.True(Shown(identifier));
+        ById<Button>(page, "acme.continue").SendClicked();
         ById<Button>(page, "acme.submit").SendClicked();
         Assert.True(Shown(ById<Border>(page, "acme.error")));
         ById<Entry>(page, "acme.password").Text = "secret";
