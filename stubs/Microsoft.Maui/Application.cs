@@ -98,8 +98,6 @@ namespace Microsoft.Maui.Controls
 
         public ICollection<ResourceDictionary> MergedDictionaries { get; } = new List<ResourceDictionary>();
 
-        public ICollection<string> Keys => _values.Keys;
-
         public int Count => _values.Count;
 
         public object this[string key]
@@ -109,8 +107,6 @@ namespace Microsoft.Maui.Controls
         }
 
         public void Add(string key, object value) => _values.Add(key, value);
-
-        public bool ContainsKey(string key) => _values.ContainsKey(key);
 
         /// <summary>Looks a key up here, then in the merged dictionaries, last merged first.</summary>
         public bool TryGetValue(string key, out object value)

@@ -39,8 +39,6 @@ namespace Microsoft.Maui.Controls
             OnPropertyChanged(name);
         }
 
-        internal T GetAttached<T>(string key, T defaultValue) => Get(defaultValue, key);
-
         internal void SetAttached<T>(string key, T value) => Set(value, key);
 
         protected virtual void OnPropertyChanged([CallerMemberName] string? propertyName = null)

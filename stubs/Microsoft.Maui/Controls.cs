@@ -183,13 +183,9 @@ namespace Microsoft.Maui.Controls
         public ColumnDefinitionCollection ColumnDefinitions { get; set; } = new();
         public double ColumnSpacing { get => Get(0.0); set => Set(value); }
 
-        public static int GetRow(BindableObject view) => view.GetAttached("Grid.Row", 0);
         public static void SetRow(BindableObject view, int value) => view.SetAttached("Grid.Row", value);
-        public static int GetColumn(BindableObject view) => view.GetAttached("Grid.Column", 0);
         public static void SetColumn(BindableObject view, int value) => view.SetAttached("Grid.Column", value);
-        public static int GetRowSpan(BindableObject view) => view.GetAttached("Grid.RowSpan", 1);
         public static void SetRowSpan(BindableObject view, int value) => view.SetAttached("Grid.RowSpan", value);
-        public static int GetColumnSpan(BindableObject view) => view.GetAttached("Grid.ColumnSpan", 1);
         public static void SetColumnSpan(BindableObject view, int value) => view.SetAttached("Grid.ColumnSpan", value);
 
         public void Add(View view, int column = 0, int row = 0)
@@ -355,8 +351,6 @@ namespace Microsoft.Maui.Controls
 
     public static class SemanticProperties
     {
-        public static string? GetDescription(BindableObject bindable) => bindable.GetAttached<string?>("SemanticProperties.Description", null);
-
         public static void SetDescription(BindableObject bindable, string? value) => bindable.SetAttached("SemanticProperties.Description", value);
     }
 

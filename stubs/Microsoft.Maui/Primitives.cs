@@ -40,19 +40,19 @@ namespace Microsoft.Maui
     public enum TextDecorations { None = 0, Underline = 1, Strikethrough = 2 }
 
     [Flags]
-    public enum SafeAreaRegions { None = 0, SoftInput = 1, Container = 2, Default = 4, All = 8 }
+    public enum SafeAreaRegions { None = 0, Container = 2 }
 
     public readonly record struct SafeAreaEdges(SafeAreaRegions Uniform);
 
     public sealed class Keyboard
     {
-        private Keyboard(string name) => Name = name;
+        private Keyboard()
+        {
+        }
 
-        public static Keyboard Default { get; } = new(nameof(Default));
+        public static Keyboard Default { get; } = new();
 
-        public static Keyboard Email { get; } = new(nameof(Email));
-
-        public string Name { get; }
+        public static Keyboard Email { get; } = new();
     }
 
     /// <summary>An element of the visual tree: a page's or view's content and children.</summary>

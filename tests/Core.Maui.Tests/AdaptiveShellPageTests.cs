@@ -23,7 +23,7 @@ public class AdaptiveShellPageTests
 
     private View Region(string suffix) => ById<View>(_page, "example.shell." + suffix);
 
-    private static List<string?> ItemIds(IVisualTreeElement region) =>
+    private static List<string> ItemIds(IVisualTreeElement region) =>
         Descendants(region).Where(e => e.AutomationId?.StartsWith("example.shell.destination.") == true).Select(e => e.AutomationId![26..]).ToList();
 
     [Fact]
@@ -45,7 +45,7 @@ public class AdaptiveShellPageTests
             Account = _composition.Account with { Initials = " " },
         });
         Assert.Equal("ops.root", custom.AutomationId);
-        Assert.Equal("ops.menu", ById<ImageButton>(custom, "ops.menu").AutomationId);
+        Assert.NotNull(ById<ImageButton>(custom, "ops.menu"));
         Assert.Equal("?", ByText<Label>(custom, "?").Text);
     }
 

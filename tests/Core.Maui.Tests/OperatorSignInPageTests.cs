@@ -46,7 +46,7 @@ public class OperatorSignInPageTests
         var (custom, _) = Show(options: Options("Build 7", new OperatorSignInAutomationIds(Continue: "go", Version: "build")));
         Assert.Equal("Build 7", ById<Label>(custom, "build").Text);
         Assert.Equal("Continue", ById<Button>(custom, "go").Text);
-        Assert.Equal("acme.password", ById<Entry>(custom, "acme.password").AutomationId);
+        Assert.NotNull(ById<Entry>(custom, "acme.password"));
     }
 
     [Fact]
