@@ -187,7 +187,7 @@ namespace Microsoft.Maui.Controls.Xaml
                 _ when type == typeof(Type) => ResolveType(node, ParseName(node, text)),
                 _ when type == typeof(LayoutOptions) => typeof(LayoutOptions).GetField(text)?.GetValue(null) ?? throw Fail(node, attribute, $"no layout option '{text}'"),
                 _ when type == typeof(CornerRadius) => new CornerRadius(double.Parse(text, Invariant)),
-                _ when type == typeof(Point) => new Point(numbers()[0], numbers()[1]),
+                _ when type == typeof(Point) => numbers() is [var x, var y] ? new Point(x, y) : throw Fail(node, attribute, $"bad point '{text}'"),
                 _ when type == typeof(Thickness) => numbers() switch
                 {
                     [var u] => new Thickness(u),
