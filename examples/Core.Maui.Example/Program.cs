@@ -31,7 +31,8 @@ var signIn = new OperatorSignInPage(new ExampleSignInViewModel(preferences), pre
 signIn.ConfigureAsStartupGate();
 
 var shell = new AdaptiveShellPage();
-shell.ApplyComposition(ExampleShell.Composition(AdaptiveShellComposition.DefaultProfileId));
+var composition = ExampleShell.Composition(AdaptiveShellComposition.DefaultProfileId);
+shell.ApplyComposition(composition);
 
 var first = probe.CheckAsync().GetAwaiter().GetResult();
 startup.ApplyResult(first);
@@ -40,7 +41,10 @@ startup.ConnectionRestored += (_, _) => window.Page = signIn;
 signIn.SignInSucceeded += (_, _) => window.Page = shell;
 shell.DestinationInvoked += (_, e) =>
 {
-    shell.SetActive(null, e.Id);
+    if (composition.Workspaces.Any(workspace => workspace.Id == e.Id))
+        shell.SetActive(e.Id, null);
+    else
+        shell.SetActive(null, e.Id);
     shell.SetMainContent(new Label { Text = $"Destination: {e.Id}", AutomationId = "example.destination" });
 };
 shell.CommandInvoked += (_, e) => shell.UpdateCommandBadge(e.Id, null);
@@ -94,6 +98,7 @@ static string? TextOf(VisualElement element) => element switch
     Button button => button.Text,
     Entry { IsPassword: true } entry => new string('•', entry.Text?.Length ?? 0),
     Entry entry => entry.Text,
+    CheckBox box => box.IsChecked ? "checked" : "unchecked",
     _ => null,
 };
 

@@ -145,8 +145,9 @@ public class AdaptiveShellPageTests
         Assert.True(Shown(ByText<Label>(Region("account"), "Sam Rivera")));
         Assert.Single(Descendants(_page), e => e.AutomationId == "example.shell.account.switch");
 
-        _page.ApplyPalette(palette with { Surface = Colors.Beige });
+        _page.ApplyPalette(palette with { Surface = Colors.Beige, SelectedBackground = Colors.Navy });
         Assert.Equal(Colors.Beige, _page.BackgroundColor);
+        Assert.Equal(Colors.Navy, ById<Border>(Region("workspace-rail"), "example.shell.destination.reports").BackgroundColor);
         _page.ApplyDensity("comfortable");
         Assert.Equal(12.0, Application.Current!.Resources["DensityGroupGap"]);
         var content = new Label { Text = "Jobs" };

@@ -141,6 +141,8 @@ public partial class AdaptiveShellPage : ContentPage
 		BottomDock.BackgroundColor = palette.Surface;
 		BottomDock.Stroke = palette.Border;
 		BottomDock.StrokeThickness = 1;
+		if (_composition is not null)
+			_composition = _composition with { Palette = palette };
 		this.RefreshSelectionChrome();
 	}
 
