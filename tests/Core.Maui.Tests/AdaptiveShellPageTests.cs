@@ -60,14 +60,19 @@ public class AdaptiveShellPageTests
         Assert.False(Shown(Region("workspace-rail")) || Shown(Region("navigation-sidebar")));
         Assert.True(Shown(Region("bottom-dock")) && Shown(Region("menu")));
         Assert.Equal(["home", "jobs", "map", "messages", "more"], ItemIds(Region("bottom-dock")));
+        Assert.Equal(_composition.Palette.SelectedBackground, ById<Border>(Region("bottom-dock"), "example.shell.destination.home").BackgroundColor);
+        var messagesInDock = ById<Border>(Region("bottom-dock"), "example.shell.destination.messages");
         Tap(ById<View>(Region("bottom-dock"), "example.shell.destination.more"));
         Assert.True(Shown(Region("overflow")));
         Assert.Equal(["timesheets", "settings", "help"], ItemIds(Region("overflow")));
 
         _window.Width = 320;
         Assert.Equal(["home", "jobs", "map", "more"], ItemIds(Region("bottom-dock")));
+        _page.SetActive(null, "messages");
+        Assert.Equal(Colors.Transparent, messagesInDock.BackgroundColor);
         Tap(ById<View>(Region("bottom-dock"), "example.shell.destination.more"));
         Assert.Equal(["messages", "timesheets", "settings", "help"], ItemIds(Region("overflow")));
+        Assert.Equal(_composition.Palette.SelectedBackground, ById<Border>(Region("overflow"), "example.shell.destination.messages").BackgroundColor);
 
         var fieldDriver = new AdaptiveShellPage();
         fieldDriver.ApplyComposition(ExampleShell.Composition("core:profile.field-driver"));
@@ -116,10 +121,12 @@ public class AdaptiveShellPageTests
         Assert.False(drawer.IsVisible);
         Tap(ById<View>(Region("navigation-sidebar"), "example.shell.destination.today"));
         Assert.Equal("destination:today", _events[^1]);
+        _page.SetActive(null, "jobs");
         Tap(ById<View>(Region("navigation-sidebar"), "example.shell.navigation-group.dispatch"));
         Assert.Equal(["today", "messages"], ItemIds(Region("navigation-sidebar")));
         Tap(ById<View>(Region("navigation-sidebar"), "example.shell.navigation-group.dispatch"));
         Assert.Equal(["today", "messages", "jobs", "map"], ItemIds(Region("navigation-sidebar")));
+        Assert.Equal(_composition.Palette.SelectedBackground, ById<Border>(Region("navigation-sidebar"), "example.shell.destination.jobs").BackgroundColor);
     }
 
     [Fact]
@@ -145,9 +152,12 @@ public class AdaptiveShellPageTests
         Assert.True(Shown(ByText<Label>(Region("account"), "Sam Rivera")));
         Assert.Single(Descendants(_page), e => e.AutomationId == "example.shell.account.switch");
 
-        _page.ApplyPalette(palette with { Surface = Colors.Beige, SelectedBackground = Colors.Navy });
+        _page.ApplyPalette(palette with { Surface = Colors.Beige, SelectedBackground = Colors.Navy, Text = Colors.Maroon, Danger = Colors.Orange });
         Assert.Equal(Colors.Beige, _page.BackgroundColor);
         Assert.Equal(Colors.Navy, ById<Border>(Region("workspace-rail"), "example.shell.destination.reports").BackgroundColor);
+        Assert.Equal(Colors.Maroon, ByText<Label>(Region("navigation-sidebar"), "Daily").TextColor);
+        Assert.Equal(Colors.Orange, ((Border)badge.Parent!).BackgroundColor);
+        Assert.Equal(Colors.Maroon, ((Label)ById<Border>(_page, "example.shell.account.switch").Content!).TextColor);
         _page.ApplyDensity("comfortable");
         Assert.Equal(12.0, Application.Current!.Resources["DensityGroupGap"]);
         var content = new Label { Text = "Jobs" };

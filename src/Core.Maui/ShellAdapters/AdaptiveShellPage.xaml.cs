@@ -141,8 +141,13 @@ public partial class AdaptiveShellPage : ContentPage
 		BottomDock.BackgroundColor = palette.Surface;
 		BottomDock.Stroke = palette.Border;
 		BottomDock.StrokeThickness = 1;
+		foreach (var badge in _commandBadges.Values) badge.Container.BackgroundColor = palette.Danger;
 		if (_composition is not null)
+		{
 			_composition = _composition with { Palette = palette };
+			this.RebuildNavigation();
+			this.RebuildAccountActions();
+		}
 		this.RefreshSelectionChrome();
 	}
 
@@ -258,6 +263,7 @@ public partial class AdaptiveShellPage : ContentPage
 	private void RebuildNavigation()
 	{
 		if (_composition is null) return;
+		this.ForgetSelectable(NavigationSidebarHost, DrawerNavigationHost);
 		NavigationSidebarHost.Children.Clear();
 		DrawerNavigationHost.Children.Clear();
 		foreach (var group in _composition.NavigationGroups.Where(group => string.IsNullOrWhiteSpace(group.WorkspaceId) || string.Equals(group.WorkspaceId, _activeWorkspaceId, StringComparison.OrdinalIgnoreCase)))
@@ -289,6 +295,7 @@ public partial class AdaptiveShellPage : ContentPage
 
 	private void BuildBottomDock()
 	{
+		this.ForgetSelectable(BottomDockGrid);
 		BottomDockGrid.Children.Clear();
 		BottomDockGrid.ColumnDefinitions.Clear();
 		if (_composition is null) return;
@@ -314,6 +321,7 @@ public partial class AdaptiveShellPage : ContentPage
 
 	private void BuildOverflowItems(IReadOnlyList<AdaptiveShellItem> additional)
 	{
+		this.ForgetSelectable(OverflowItemsHost);
 		OverflowItemsHost.Children.Clear();
 		if (_composition is null) return;
 		foreach (var item in additional.Concat(_composition.OverflowItems).DistinctBy(item => item.Id, StringComparer.OrdinalIgnoreCase))
@@ -394,6 +402,12 @@ public partial class AdaptiveShellPage : ContentPage
 		return (container, icon, label);
 	}
 
+	private void ForgetSelectable(params Layout[] hosts)
+	{
+		foreach (var items in _selectable.Values)
+			items.RemoveAll(view => hosts.Any(host => host.Children.Contains(view.Container)));
+	}
+
 	private ImageButton CreateImageButton(string? source, string label, string? automationId)
 	{
 		var button = new ImageButton { Source = source, BackgroundColor = MauiColors.Transparent, WidthRequest = _metrics.InteractiveTargetFloor, HeightRequest = _metrics.InteractiveTargetFloor, Padding = Math.Max(0, (_metrics.InteractiveTargetFloor - _metrics.IconSize) / 2), Aspect = Aspect.AspectFit, AutomationId = automationId };
@@ -461,6 +475,7 @@ public partial class AdaptiveShellPage : ContentPage
 		BrandTitle.FontSize = wide ? 18 : 14;
 		if (wide) DrawerOverlay.IsVisible = false;
 		this.BuildBottomDock();
+		this.RefreshSelectionChrome();
 	}
 
 	private double ResolveLayoutWidth()
@@ -480,11 +495,13 @@ public partial class AdaptiveShellPage : ContentPage
 	{
 		if (!_collapsedGroups.Add(id)) _collapsedGroups.Remove(id);
 		this.RebuildNavigation();
+		this.RefreshSelectionChrome();
 	}
 
 	private void OpenOverflow(IReadOnlyList<AdaptiveShellItem> additional)
 	{
 		this.BuildOverflowItems(additional);
+		this.RefreshSelectionChrome();
 		OverflowOverlay.IsVisible = true;
 	}
 

@@ -122,7 +122,7 @@ public partial class StartupConnectionPage : ContentPage
             RetryIndicator.IsRunning = false;
             RetryIndicator.IsVisible = false;
             RetryButton.IsEnabled = true;
-            RetryButton.Text = copy.RetryAction;
+            RetryButton.Text = _options.CopyResolver(_result.Status).RetryAction;
         }
     }
 }
