@@ -10,12 +10,6 @@ using Microsoft.Maui.Graphics;
 
 namespace Microsoft.Maui.Controls.Xaml
 {
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class XamlFilePathAttribute(string filePath) : Attribute
-    {
-        public string FilePath { get; } = filePath;
-    }
-
     public static class Extensions
     {
         /// <summary>Builds the tree that <paramref name="xaml"/> describes onto <paramref name="view"/>, its x:Class root.</summary>

@@ -6,7 +6,6 @@ namespace Core.Maui.StartupConnection;
 /// <see cref="StartupConnectionPageOptions"/> so consuming apps ship their own
 /// brand without editing this file.
 /// </summary>
-[global::Microsoft.Maui.Controls.Xaml.XamlFilePath("StartupConnection/StartupConnectionPage.xaml")]
 public partial class StartupConnectionPage : ContentPage
 {
     private readonly IStartupConnectionProbe _probe;
