@@ -12,8 +12,8 @@ public sealed record AdaptiveShellComposition(
     IReadOnlyList<AdaptiveShellCommand> HeaderCommands,
     AdaptiveShellAccount Account,
     AdaptiveShellAutomationIds? AutomationIds = null,
-    double WideBreakpoint = 900,
-    double CompactDockBreakpoint = 360)
+    double WideBreakpoint = AdaptiveShellGeometry.DefaultWideBreakpoint,
+    double CompactDockBreakpoint = AdaptiveShellGeometry.DefaultCompactDockBreakpoint)
 {
     public static string DefaultProfileId => "core:profile.workforce-operator";
 }
