@@ -82,8 +82,8 @@ public partial class AdaptiveShellPage : ContentPage
 	public void ApplyDensity(string? densityPreference)
 	{
 		_metrics = MauiSpatialMetrics.ForPreference(densityPreference);
-		if (Microsoft.Maui.Controls.Application.Current is not null)
-			MauiSpatialResources.Apply(Microsoft.Maui.Controls.Application.Current.Resources, _metrics);
+		if (Application.Current is not null)
+			MauiSpatialResources.Apply(Application.Current.Resources, _metrics);
 		var target = _metrics.InteractiveTargetFloor;
 		Header.Padding = new Thickness(_metrics.ComponentGap);
 		HeaderLayout.ColumnSpacing = _metrics.ComponentGap;
@@ -242,7 +242,7 @@ public partial class AdaptiveShellPage : ContentPage
 			var button = this.CreateImageButton(command.IconSource, command.Label, command.AutomationId);
 			button.Clicked += (_, _) => CommandInvoked?.Invoke(this, new AdaptiveShellInvokedEventArgs(command.Id));
 			grid.Children.Add(button);
-			var badgeLabel = new Label { Text = command.Badge ?? string.Empty, TextColor = MauiColors.White, FontSize = 9, FontAttributes = FontAttributes.Bold, HorizontalTextAlignment = Microsoft.Maui.TextAlignment.Center, VerticalTextAlignment = Microsoft.Maui.TextAlignment.Center };
+			var badgeLabel = new Label { Text = command.Badge ?? string.Empty, TextColor = MauiColors.White, FontSize = 9, FontAttributes = FontAttributes.Bold, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
 			var badge = new Border { Content = badgeLabel, BackgroundColor = _composition.Palette.Danger, StrokeThickness = 0, WidthRequest = 16, HeightRequest = 16, HorizontalOptions = LayoutOptions.End, VerticalOptions = LayoutOptions.Start, IsVisible = !string.IsNullOrWhiteSpace(command.Badge), StrokeShape = new RoundRectangle { CornerRadius = 8 } };
 			grid.Children.Add(badge);
 			HeaderCommandsHost.Children.Add(grid);
@@ -360,7 +360,7 @@ public partial class AdaptiveShellPage : ContentPage
 			? null!
 			: new Image { Source = item.IconSource, WidthRequest = _metrics.IconSize, HeightRequest = _metrics.IconSize, Aspect = Aspect.AspectFit, VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.Center };
 
-		var label = new Label { Text = item.Label, FontSize = rail ? 10 : 12, HorizontalTextAlignment = Microsoft.Maui.TextAlignment.Center, VerticalTextAlignment = Microsoft.Maui.TextAlignment.Center, LineBreakMode = LineBreakMode.TailTruncation, IsVisible = showLabel };
+		var label = new Label { Text = item.Label, FontSize = rail ? 10 : 12, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center, LineBreakMode = LineBreakMode.TailTruncation, IsVisible = showLabel };
 		View content;
 		if (rail)
 		{
@@ -381,12 +381,12 @@ public partial class AdaptiveShellPage : ContentPage
 			if (icon is not null)
 			{
 				grid.Add(icon);
-				label.HorizontalTextAlignment = Microsoft.Maui.TextAlignment.Start;
+				label.HorizontalTextAlignment = TextAlignment.Start;
 				grid.Add(label, 1, 0);
 			}
 			else
 			{
-				label.HorizontalTextAlignment = Microsoft.Maui.TextAlignment.Start;
+				label.HorizontalTextAlignment = TextAlignment.Start;
 				grid.Add(label);
 			}
 			content = grid;
@@ -482,7 +482,7 @@ public partial class AdaptiveShellPage : ContentPage
 	{
 		if (Window?.Width > 0) return Window.Width;
 		if (Width > 0) return Width;
-		return Microsoft.Maui.Controls.Application.Current?.Windows.FirstOrDefault()?.Width ?? 0;
+		return Application.Current?.Windows.FirstOrDefault()?.Width ?? 0;
 	}
 
 	private void InvokeDestination(string id, bool closeOverlays)

@@ -1,3 +1,4 @@
+using Core.Maui.Spatial;
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Graphics;
 
@@ -296,9 +297,9 @@ public partial class OperatorSignInPage : ContentPage
 
     private void ApplyDensity(bool wide)
     {
-        var metrics = Core.Maui.Spatial.MauiSpatialMetrics.ForPreference(_preferences.Density);
+        var metrics = MauiSpatialMetrics.ForPreference(_preferences.Density);
         if (Application.Current is { } app)
-            Core.Maui.Spatial.MauiSpatialResources.Apply(app.Resources, metrics);
+            MauiSpatialResources.Apply(app.Resources, metrics);
         var controlHeight = Math.Max(
             metrics.InteractiveTargetFloor,
             metrics.NavigationRowEnvelope + 12);
