@@ -356,8 +356,8 @@ public partial class AdaptiveShellPage : ContentPage
 
 	private (Border Container, Image? Icon, Label Text) CreateSelectableItem(AdaptiveShellItem item, bool showLabel, bool rail)
 	{
-		Image icon = string.IsNullOrWhiteSpace(item.IconSource)
-			? null!
+		Image? icon = string.IsNullOrWhiteSpace(item.IconSource)
+			? null
 			: new Image { Source = item.IconSource, WidthRequest = _metrics.IconSize, HeightRequest = _metrics.IconSize, Aspect = Aspect.AspectFit, VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.Center };
 
 		var label = new Label { Text = item.Label, FontSize = rail ? 10 : 12, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center, LineBreakMode = LineBreakMode.TailTruncation, IsVisible = showLabel };
